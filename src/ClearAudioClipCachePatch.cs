@@ -1,0 +1,16 @@
+using System.Runtime.CompilerServices;
+using HarmonyLib;
+
+namespace MuzikaGromche;
+
+[HarmonyPatch(typeof(RoundManager))]
+internal static class ClearAudioClipCachePatch
+{
+    [HarmonyPatch("DespawnPropsAtEndOfRound")]
+    [HarmonyPatch("OnDestroy")]
+    [HarmonyPrefix]
+    static void OnDestroy(RoundManager __instance)
+    {
+        AudioClipsCacheManager.Clear();
+    }
+}
