@@ -7,6 +7,9 @@ namespace MuzikaGromche;
 internal static class DeathScreenGameOverTextResetPatch
 {
     [HarmonyPatch("DespawnPropsAtEndOfRound")]
+    [HarmonyPrefix]
+    static void DespawnPropsAtEndOfRound(RoundManager __instance) => OnDestroy(__instance);
+
     [HarmonyPatch("OnDestroy")]
     [HarmonyPrefix]
     static void OnDestroy(RoundManager __instance)

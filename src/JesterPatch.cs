@@ -166,6 +166,7 @@ namespace MuzikaGromche
               case FlickerLightsEvent:
                 // Probably only works locally, but that's cool as it is.
                 RoundManager.Instance.FlickerLights(true, false);
+                ViaBehaviour.Instance.Flicker();
                 break;
               case LyricsEvent @event:
                 if (!canPlayerHearMusic)
