@@ -5,6 +5,7 @@
  * encounter, printing what a player would see and hear.
  */
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -13,9 +14,9 @@ using UnityEngine;
 
 const float DeltaTime = 1 / 60f;
 
-// The plug-in's keyboard code writes some lines on every frame: a line repeated at once is shown once.
+// The plug-in's keyboard code writes a line on every frame: a line among the last few printed is not shown again.
 Console.SetOut(new RepeatFoldingWriter(Console.Out));
-UnityEngine.Random.InitState(args.Length > 0 ? int.Parse(args[0]) : 1);
+UnityEngine.Random.InitState(args.Length > 0 ? int.Parse(args[0]) : 26);
 
 var folder = AppContext.BaseDirectory;
 StandInGame.Start(folder, Path.Combine(folder, "BepInEx", "config"));
@@ -27,8 +28,8 @@ round.AssignRandomEnemyToVent(vent, 450);
 Say($"a vent will spawn: {vent.enemyType.enemyName}");
 
 var jesterType = round.currentLevel.Enemies.Select(e => e.enemyType).First(t => t.enemyName == "Jester");
-var jester = round.SpawnEnemyGameObject(new Vector3(20, 0, 0), jesterType).GetComponent<JesterAI>();
-Say("a Jester spawns 20 m from the player");
+var jester = round.SpawnEnemyGameObject(new Vector3(100, 0, 0), jesterType).GetComponent<JesterAI>();
+Say("a Jester spawns 100 m from the player");
 
 var hud = HUDManager.Instance;
 var light = round.allPoweredLights[0];
@@ -101,16 +102,20 @@ static void Check<T>(ref T last, T now, Func<T, string> describe)
 
 class RepeatFoldingWriter(TextWriter inner) : TextWriter
 {
-    private string? last;
+    private readonly Queue<string?> last = new();
 
     public override Encoding Encoding => inner.Encoding;
 
     public override void WriteLine(string? value)
     {
-        if (value != last)
+        if (!last.Contains(value))
         {
-            last = value;
             inner.WriteLine(value);
+        }
+        last.Enqueue(value);
+        if (last.Count > 4)
+        {
+            last.Dequeue();
         }
     }
 }
