@@ -290,7 +290,7 @@ public class RoundManager : NetworkBehaviour
     [MethodImpl(MethodImplOptions.NoInlining)]
     public bool AssignRandomEnemyToVent(EnemyVent vent, float spawnTime)
     {
-        var weights = currentLevel.Enemies.Select((enemy, i) => InsideEnemyCannotBeSpawned(i, currentMaxInsidePower) ? 0 : enemy.rarity).ToArray();
+        var weights = currentLevel.Enemies.Select((enemy, i) => InsideEnemyCannotBeSpawned(i, currentEnemyPower) ? 0 : enemy.rarity).ToArray();
         if (weights.Sum() == 0)
         {
             return false;
@@ -318,10 +318,10 @@ public class RoundManager : NetworkBehaviour
     }
 
     [MethodImpl(MethodImplOptions.NoInlining)]
-    public bool InsideEnemyCannotBeSpawned(int enemyIndex, float currentMaxPower)
+    public bool InsideEnemyCannotBeSpawned(int enemyIndex, float currentEnemyPower)
     {
         var enemyType = currentLevel.Enemies[enemyIndex].enemyType;
-        return enemyType.PowerLevel > currentMaxPower - currentEnemyPower || enemyType.numberSpawned >= enemyType.MaxCount;
+        return enemyType.PowerLevel > currentMaxInsidePower - currentEnemyPower || enemyType.numberSpawned >= enemyType.MaxCount;
     }
 
     /// <summary>Generates a floor: one kitchen tile with two powered lights, and a vent.</summary>

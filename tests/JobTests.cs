@@ -1,10 +1,14 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using BepInEx;
 using BepInEx.Bootstrap;
 using HarmonyLib;
 using LethalConfig.ConfigItems;
 using LobbyCompatibility.Features;
+using Unity.Netcode;
+using UnityEngine;
 using Xunit;
 
 namespace MuzikaGromche.Tests;
@@ -14,6 +18,25 @@ namespace MuzikaGromche.Tests;
 /// </summary>
 public class JobTests : GameTest
 {
+    /// <summary>Only the named track has a weight.</summary>
+    private static void OnlyTrack(string name)
+    {
+        foreach (var track in Plugin.Tracks.Where(t => t.Weight != null))
+        {
+            track.Weight!.Value = track.Name == name ? 50 : 0;
+        }
+    }
+
+    /// <summary>A Jester with the named track loaded, in its box.</summary>
+    private static (JesterAI, MuzikaGromcheJesterNetworkBehaviour) Spawn(string track, float distance = 20)
+    {
+        OnlyTrack(track);
+        var jester = TestGame.SpawnJester(distance);
+        var music = jester.GetComponent<MuzikaGromcheJesterNetworkBehaviour>();
+        Assert.True(TestGame.StepUntil(() => music.CurrentTrack?.LoadedLoop != null, 1));
+        return (jester, music);
+    }
+
     [Fact]
     public void Start_BindsConfigPatchesAndRegisters()
     {
@@ -22,5 +45,218 @@ public class JobTests : GameTest
         Assert.NotNull(TestGame.Item<BoolCheckBoxConfigItem>("General", "Override Spawn Rates"));
         Assert.Contains(AccessTools.Method(typeof(JesterAI), nameof(JesterAI.Update)), Harmony.GetAllPatchedMethods());
         Assert.Contains(PluginHelper.RegisteredPlugins, p => p.GUID == Plugin.GUID);
+    }
+
+    [Fact]
+    public void JesterPrefab_GetsMusicBehaviour_SpawnedJesterGetsAudioSources()
+    {
+        var prefab = NetworkManager.Singleton.NetworkConfig.Prefabs.Prefabs.Single(p => p.Prefab.name == "JesterEnemy").Prefab;
+        Assert.NotNull(prefab.GetComponent<MuzikaGromcheJesterNetworkBehaviour>());
+
+        var music = TestGame.SpawnJester().GetComponent<MuzikaGromcheJesterNetworkBehaviour>();
+        Assert.Equal("MuzikaGromcheAudio (Intro)", music.IntroAudioSource.gameObject.name);
+        Assert.Equal("MuzikaGromcheAudio (Loop)", music.LoopAudioSource.gameObject.name);
+        Assert.Same(music.transform, music.LoopAudioSource.transform.parent);
+        Assert.True(music.LoopAudioSource.loop);
+        Assert.Equal(150, music.IntroAudioSource.maxDistance);
+    }
+
+    [Fact]
+    public void TrackChoice_ReachesJester_AndIsChosenAgainWhenWeightsChange()
+    {
+        var (_, music) = Spawn("Kach");
+        Assert.Equal("Kach", music.CurrentTrack!.Name);
+
+        OnlyTrack("Arcane");
+        TestGame.Step(2);
+        Assert.Equal("Arcane", music.CurrentTrack!.Name);
+    }
+
+    [Fact]
+    public void VanillaCompatMode_ChoosesTrackFromJesterTimer()
+    {
+        TestGame.Item<BoolCheckBoxConfigItem>("General", "Vanilla Compat Mode").Value = true;
+        var jester = TestGame.SpawnJester();
+        var music = jester.GetComponent<MuzikaGromcheJesterNetworkBehaviour>();
+        TestGame.Step(2);
+        Assert.InRange(music.CurrentTrack!.WindUpTimer, jester.popUpTimer, jester.popUpTimer + 5);
+    }
+
+    [Fact]
+    public void Audio_LoadedBesideDll_SharedByParts_ClearedAtRoundEnd()
+    {
+        var (first, third) = (Plugin.FindTrackNamed("BeefLiver1")!, Plugin.FindTrackNamed("BeefLiver3")!);
+        AudioClipsCacheManager.LoadAudioTrack(first);
+        AudioClipsCacheManager.LoadAudioTrack(third);
+        TestGame.Step();
+        Assert.Equal(24, first.LoadedLoop!.length, 1);
+        Assert.Same(first.LoadedLoop, third.LoadedLoop);
+
+        RoundManager.Instance.DespawnPropsAtEndOfRound();
+        Assert.Null(first.LoadedLoop);
+    }
+
+    [Fact]
+    public void Playback_FollowsTheJester()
+    {
+        var (jester, music) = Spawn("Arcane");
+        Assert.True(TestGame.StepUntil(() => jester.currentBehaviourStateIndex == 1));
+        TestGame.Step();
+        Assert.True(music.IntroAudioSource.isPlaying);
+        Assert.Equal(music.CurrentTrack!.WindUpTimer, jester.popUpTimer, 0.1f);
+
+        jester.SetEnemyStunned(true, 1);
+        TestGame.Step(30);
+        Assert.False(music.IntroAudioSource.isPlaying);
+        Assert.True(TestGame.StepUntil(() => music.IntroAudioSource.isPlaying, 1));
+
+        TestGame.Item<FloatSliderConfigItem>("General", "Volume").Value = 0.4f;
+        Assert.Equal(0.4f, music.LoopAudioSource.volume);
+
+        Assert.True(TestGame.StepUntil(() => jester.currentBehaviourStateIndex == 2));
+        Assert.True(TestGame.StepUntil(() => music.LoopAudioSource.isPlaying, 0.1f));
+        Assert.True(TestGame.StepUntil(() => jester.currentBehaviourStateIndex == 0));
+        TestGame.Step();
+        Assert.False(music.LoopAudioSource.isPlaying);
+        Assert.True(TestGame.StepUntil(() => music.CurrentTrack != null, 1));
+    }
+
+    [Fact]
+    public void SkipWinding_StartsIntroFiveSecondsBeforeThePop()
+    {
+        TestGame.Item<BoolCheckBoxConfigItem>("General", "Skip Winding Phase").Value = true;
+        var (jester, music) = Spawn("Arcane");
+        Assert.True(TestGame.StepUntil(() => music.IntroAudioSource.isPlaying));
+        Assert.Equal(music.CurrentTrack!.WindUpTimer - 5, music.IntroAudioSource.time, 0.1f);
+        Assert.Equal(5, jester.popUpTimer, 0.1f);
+    }
+
+    [Fact]
+    public void LightShow_FadesFollowsPaletteFlickersAndIsRestored()
+    {
+        RoundManager.Instance.GenerateNewFloor();
+        var light = RoundManager.Instance.allPoweredLights[0];
+        var (initial, flickers) = (light.color, RoundManager.Instance.allPoweredLightsAnimators[0].TriggerCount("Flicker"));
+        var disco = GameObject.Find("HangarShip/DiscoBallContainer").GetComponent<Animator>();
+        var (jester, music) = Spawn("Arcane");
+        Assert.True(TestGame.StepUntil(() => jester.currentBehaviourStateIndex == 2));
+        TestGame.Step(2);
+        Assert.True(disco.GetBool("on"));
+        Assert.True(RoundManager.Instance.allPoweredLightsAnimators[0].TriggerCount("Flicker") > flickers);
+        Assert.True(TestGame.StepUntil(() => music.CurrentTrack!.Palette.Colors.Contains(light.color), 2));
+
+        music.Stop();
+        Assert.Equal(initial, light.color);
+        Assert.False(disco.GetBool("on"));
+    }
+
+    [Fact]
+    public void Lyrics_ShowInTooltip_UnlessHidden()
+    {
+        var tip = HUDManager.Instance.tipsPanelBody;
+        var (_, _) = Spawn("MuzikaGromche");
+        Assert.True(TestGame.StepUntil(() => tip.text.StartsWith("Devchata")));
+
+        Config.ReduceVFXAndHideLyrics.Value = true;
+        Plugin.DisplayLyrics("hidden");
+        Assert.NotEqual("hidden", tip.text);
+    }
+
+    [Fact]
+    public void ScreenFilters_FollowTrack_AndConfigSlider()
+    {
+        var filter = HUDManager.Instance.drunknessFilter;
+        var (jester, _) = Spawn("MuzikaGromche");
+        Assert.True(TestGame.StepUntil(() => filter.weight > 0.1f));
+        Assert.True(TestGame.StepUntil(() => filter.weight == 0, 10));
+
+        TestGame.Item<FloatSliderConfigItem>("Screen Filters", "Drunkness Level").Value = 1;
+        TestGame.Step();
+        Assert.Equal(1, filter.weight);
+    }
+
+    [Fact]
+    public void GameOverText_OnKill_ResetAtRoundEnd_AndTestButton()
+    {
+        var text = GameObject.Find("Systems/UI/Canvas/DeathScreen/GameOverText").GetComponent<TMPro.TextMeshProUGUI>();
+        Spawn("TwoFastTuFurious", 5);
+        Assert.True(TestGame.StepUntil(() => GameNetworkManager.Instance.localPlayerController.isPlayerDead));
+        Assert.Equal("[ O NOES, THEY GOT US ]", text.text);
+        RoundManager.Instance.DespawnPropsAtEndOfRound();
+        Assert.Equal("[LIFE SUPPORT: OFFLINE]", text.text);
+
+        TestGame.Item<GenericButtonConfigItem>("Game Over", "Game Over Animation").Press();
+        Assert.True(TestGame.StepUntil(() => text.text == "[ MUZIKA: GROMCHE ]", 2));
+    }
+
+    [Fact]
+    public void SpawnRate_JesterWeightRaisedLateInTheDay()
+    {
+        var round = RoundManager.Instance;
+        int JesterPicks(float spawnTime) => Enumerable.Range(0, 200).Count(_ =>
+        {
+            round.currentEnemyPower = 0;
+            round.currentLevel.Enemies.ForEach(e => e.enemyType.numberSpawned = 0);
+            var vent = new GameObject("Vent", typeof(EnemyVent)).GetComponent<EnemyVent>();
+            round.AssignRandomEnemyToVent(vent, spawnTime);
+            return vent.enemyType.enemyName == "Jester";
+        });
+        round.EnemySpawnRandom = new System.Random(3);
+        Assert.True(JesterPicks(500) > 2 * JesterPicks(0));
+    }
+
+    [Fact]
+    public void DungeonTiles_GetReplacementLightAnimators()
+    {
+        RoundManager.Instance.GenerateNewFloor();
+        var tile = GameObject.Find("KitchenTile(Clone)");
+        Assert.Equal("Point Light (4) (Patched)", tile.transform.Find("PoweredLightTypeB").GetComponent<Animator>().runtimeAnimatorController.name);
+    }
+
+    [Fact]
+    public void ConfigMenu_OverridesAndButtons()
+    {
+        var (_, music) = Spawn("Arcane");
+        TestGame.Item<IntSliderConfigItem>("Palette", "Palette Size").Value = 1;
+        TestGame.Item<HexColorInputFieldConfigItem>("Palette", "Custom Color 1").Value = "#FF0000";
+        Assert.Equal([new Color(1, 0, 0)], music.CurrentTrack!.Palette.Colors);
+        TestGame.Item<GenericButtonConfigItem>("Palette", "Load Palette from the Current Track").Press();
+        Assert.Equal(5, TestGame.Item<IntSliderConfigItem>("Palette", "Palette Size").Value);
+
+        TestGame.Item<GenericButtonConfigItem>("Timings", "Load Timings from the Current Track").Press();
+        Assert.Equal(-1.5f, TestGame.Item<FloatSliderConfigItem>("Timings", "Fade Out Beat").Value);
+        TestGame.Item<FloatSliderConfigItem>("Timings", "Fade Out Beat").Value = -10;
+        TestGame.Item<BoolCheckBoxConfigItem>("Timings", "Override Timings").Value = true;
+        Assert.Equal(-10, music.CurrentTrack.FadeOutBeat);
+
+        var toggle = TestGame.Item<GenericButtonConfigItem>("Tracks.RU", "Toggle all Russian tracks");
+        var russian = Plugin.Tracks.Where(t => t.Language == Language.RUSSIAN && t.Weight != null).ToList();
+        toggle.Press();
+        Assert.All(russian, t => Assert.Equal(50, t.Weight!.Value));
+        toggle.Press();
+        Assert.All(russian, t => Assert.Equal(0, t.Weight!.Value));
+    }
+
+    [Fact]
+    public void Keyboard_FollowsLights_AndGetsItsOwnLightingBack()
+    {
+        var keyboard = StandInGame.Keyboard;
+        var own = keyboard.Lighting;
+        var (jester, music) = Spawn("Arcane");
+        Assert.True(TestGame.StepUntil(() => jester.currentBehaviourStateIndex == 2));
+        TestGame.Step(30);
+        Assert.True(SpinWait.SpinUntil(() => keyboard.Lighting.Effect == 1 && keyboard.Lighting.Hue != own.Hue, 3000));
+
+        Thread.Sleep(1500); // a flicker's animation runs in real time
+        music.Stop();
+        Assert.True(SpinWait.SpinUntil(() => keyboard.Lighting == own, 3000));
+    }
+
+    [Fact]
+    public void SeasonalContent_CurrentSeasonAndFilter()
+    {
+        Assert.Equal(Season.NewYear, SeasonalContentManager.CurrentSeason(new DateTime(2026, 12, 31)));
+        Assert.Null(SeasonalContentManager.CurrentSeason(new DateTime(2026, 7, 1)));
+        Assert.DoesNotContain(Plugin.Tracks.Filter(new DateTime(2026, 7, 1)), t => t.Season == Season.NewYear);
     }
 }

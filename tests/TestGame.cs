@@ -12,7 +12,7 @@ namespace MuzikaGromche.Tests;
 
 /// <summary>
 /// One loaded game for the whole run: the stand-in game starts once and its BepInEx loads the plug-in from
-/// the test folder, with the config in a fresh folder. The tests run one at a time.
+/// the test folder, with the config in a fresh folder, and a floor is generated. The tests run one at a time.
 /// </summary>
 public static class TestGame
 {
@@ -22,6 +22,7 @@ public static class TestGame
     {
         StandInGame.Start(AppContext.BaseDirectory, Path.Combine(Path.GetTempPath(), "MuzikaGromche.Tests", Guid.NewGuid().ToString()));
         PlayerLoop.Step(DeltaTime);
+        RoundManager.Instance.GenerateNewFloor();
         return true;
     });
 
