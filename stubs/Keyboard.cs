@@ -29,6 +29,8 @@ public class VirtualFrameworkKeyboard : HidDevice
         0xC0,
     ];
 
+    private static int plugged;
+    private readonly string devicePath = $"virtual://framework-laptop-keyboard/{Interlocked.Increment(ref plugged)}";
     private readonly object stateLock = new();
     private byte brightness = 200, effect = 5, hue = 150, saturation = 255;
     private VirtualDeviceList list;
@@ -39,7 +41,7 @@ public class VirtualFrameworkKeyboard : HidDevice
         get { lock (stateLock) { return (brightness, effect, hue, saturation); } }
     }
 
-    public override string DevicePath => "virtual://framework-laptop-keyboard";
+    public override string DevicePath => devicePath;
     public override int VendorID => 0x32AC;
     public override int ProductID => 0x12;
     public override int ReleaseNumberBcd => 0x0100;

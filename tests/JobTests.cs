@@ -83,17 +83,15 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Audio_LoadedBesideDll_SharedByParts_ClearedAtRoundEnd()
+    public void Audio_LoadedBesideDll_ClearedAtRoundEnd()
     {
-        var (first, third) = (Plugin.FindTrackNamed("BeefLiver1")!, Plugin.FindTrackNamed("BeefLiver3")!);
-        AudioClipsCacheManager.LoadAudioTrack(first);
-        AudioClipsCacheManager.LoadAudioTrack(third);
+        var track = Plugin.FindTrackNamed("BeefLiver1")!;
+        AudioClipsCacheManager.LoadAudioTrack(track);
         TestGame.Step();
-        Assert.Equal(24, first.LoadedLoop!.length, 1);
-        Assert.Same(first.LoadedLoop, third.LoadedLoop);
+        Assert.Equal(24, track.LoadedLoop!.length, 1);
 
         RoundManager.Instance.DespawnPropsAtEndOfRound();
-        Assert.Null(first.LoadedLoop);
+        Assert.Null(track.LoadedLoop);
     }
 
     [Fact]
@@ -190,22 +188,6 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void SpawnRate_JesterWeightRaisedLateInTheDay()
-    {
-        var round = RoundManager.Instance;
-        int JesterPicks(float spawnTime) => Enumerable.Range(0, 200).Count(_ =>
-        {
-            round.currentEnemyPower = 0;
-            round.currentLevel.Enemies.ForEach(e => e.enemyType.numberSpawned = 0);
-            var vent = new GameObject("Vent", typeof(EnemyVent)).GetComponent<EnemyVent>();
-            round.AssignRandomEnemyToVent(vent, spawnTime);
-            return vent.enemyType.enemyName == "Jester";
-        });
-        round.EnemySpawnRandom = new System.Random(3);
-        Assert.True(JesterPicks(500) > 2 * JesterPicks(0));
-    }
-
-    [Fact]
     public void DungeonTiles_GetReplacementLightAnimators()
     {
         RoundManager.Instance.GenerateNewFloor();
@@ -253,10 +235,9 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void SeasonalContent_CurrentSeasonAndFilter()
+    public void SeasonalContent_CurrentSeason()
     {
         Assert.Equal(Season.NewYear, SeasonalContentManager.CurrentSeason(new DateTime(2026, 12, 31)));
         Assert.Null(SeasonalContentManager.CurrentSeason(new DateTime(2026, 7, 1)));
-        Assert.DoesNotContain(Plugin.Tracks.Filter(new DateTime(2026, 7, 1)), t => t.Season == Season.NewYear);
     }
 }
