@@ -42,7 +42,7 @@ public interface IAudioTrack
 /// <summary>
 /// A track set up with object initializers.
 /// </summary>
-public class CoreAudioTrack : IAudioTrack
+internal class CoreAudioTrack : IAudioTrack
 {
     public string Name { get; init; } = "";
     public AudioType AudioType { get; init; }
@@ -91,7 +91,7 @@ public class CoreAudioTrack : IAudioTrack
 /// <summary>
 /// Hands every member to the track it wraps; subclasses re-implement the ones they change.
 /// </summary>
-public class ProxyAudioTrack(IAudioTrack track) : IAudioTrack
+internal class ProxyAudioTrack(IAudioTrack track) : IAudioTrack
 {
     public IAudioTrack Track { get; } = track;
 

@@ -22,7 +22,7 @@ public interface ISelectableTrack : ISeasonalContent
 /// <summary>
 /// One track that is also selectable.
 /// </summary>
-public class SelectableAudioTrack : CoreAudioTrack, ISelectableTrack
+internal class SelectableAudioTrack : CoreAudioTrack, ISelectableTrack
 {
     public bool Enabled { get; init; } = true;
     public string Artist { get; init; } = "";
@@ -40,7 +40,7 @@ public class SelectableAudioTrack : CoreAudioTrack, ISelectableTrack
 /// <summary>
 /// Parts of one song, chosen together; part <c>i</c> plays on the i-th encounter, modulo their count.
 /// </summary>
-public class SelectableTracksGroup : ISelectableTrack
+internal class SelectableTracksGroup : ISelectableTrack
 {
     public bool Enabled { get; init; } = true;
     public string Name { get; init; } = "";

@@ -21,7 +21,7 @@ public class TimeSeries<T>
     public override string ToString() => $"TimeSeries[{string.Join(", ", Beats.Zip(Values, (beat, value) => $"{beat}: {value}"))}]";
 }
 
-public static class TimeSeries
+internal static class TimeSeries
 {
     /// <summary>
     /// The value at a beat, linear between keyframes; null outside the series.

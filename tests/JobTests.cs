@@ -182,6 +182,9 @@ public class JobTests : GameTest
         Assert.Equal("[ O NOES, THEY GOT US ]", text.text);
         RoundManager.Instance.DespawnPropsAtEndOfRound();
         Assert.Equal("[LIFE SUPPORT: OFFLINE]", text.text);
+        DeathScreenGameOverTextManager.SetText("[ MUZIKA: GROMCHE ]");
+        RoundManager.Instance.OnDestroy();
+        Assert.Equal("[LIFE SUPPORT: OFFLINE]", text.text);
 
         TestGame.Item<GenericButtonConfigItem>("Game Over", "Game Over Animation").Press();
         Assert.True(TestGame.StepUntil(() => text.text == "[ MUZIKA: GROMCHE ]", 2));
