@@ -51,14 +51,12 @@ namespace BepInEx
     {
         public BepInPlugin Metadata { get; internal set; }
         public BaseUnityPlugin Instance { get; internal set; }
-        public string Location { get; internal set; }
         internal Type Type;
     }
 
     public static class Paths
     {
         public static string ConfigPath { get; internal set; } = "";
-        public static string PluginPath { get; internal set; } = "";
     }
 
     public abstract class BaseUnityPlugin : MonoBehaviour
@@ -90,7 +88,6 @@ namespace BepInEx.Bootstrap
         /// </summary>
         public static void Start(string pluginPath, string configPath)
         {
-            Paths.PluginPath = pluginPath;
             Paths.ConfigPath = configPath;
             Directory.CreateDirectory(configPath);
             var bepInEx = typeof(BaseUnityPlugin).Assembly;
@@ -115,7 +112,7 @@ namespace BepInEx.Bootstrap
                     var metadata = type.GetCustomAttribute<BepInPlugin>();
                     if (metadata != null && !PluginInfos.ContainsKey(metadata.GUID))
                     {
-                        PluginInfos[metadata.GUID] = new PluginInfo { Metadata = metadata, Location = file, Type = type };
+                        PluginInfos[metadata.GUID] = new PluginInfo { Metadata = metadata, Type = type };
                     }
                 }
             }
@@ -268,7 +265,6 @@ namespace BepInEx.Configuration
         private readonly List<ConfigEntryBase> entries = new();
 
         public string ConfigFilePath { get; }
-        public bool SaveOnConfigSet { get; set; } = true;
 
         public ConfigFile(string configPath, bool saveOnInit)
         {

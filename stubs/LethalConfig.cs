@@ -42,54 +42,50 @@ namespace LethalConfig.ConfigItems
         public string Section { get; protected set; }
         public string Name { get; protected set; }
         public string Description { get; protected set; }
-        public bool RequiresRestart { get; protected set; }
     }
 
     public abstract class BaseValueConfigItem<T> : BaseConfigItem
     {
         public ConfigEntry<T> Entry { get; }
 
-        protected BaseValueConfigItem(ConfigEntry<T> entry, bool requiresRestart)
+        protected BaseValueConfigItem(ConfigEntry<T> entry)
         {
             Entry = entry;
             Section = entry.Definition.Section;
             Name = entry.Definition.Key;
             Description = entry.Description.Description;
-            RequiresRestart = requiresRestart;
         }
 
         /// <summary>What the player sets in the menu.</summary>
         public T Value { get => Entry.Value; set => Entry.Value = value; }
     }
 
-    public class BoolCheckBoxConfigItem(ConfigEntry<bool> entry, bool requiresRestart) : BaseValueConfigItem<bool>(entry, requiresRestart);
+    public class BoolCheckBoxConfigItem(ConfigEntry<bool> entry, bool requiresRestart) : BaseValueConfigItem<bool>(entry);
 
-    public class IntSliderConfigItem(ConfigEntry<int> entry, bool requiresRestart) : BaseValueConfigItem<int>(entry, requiresRestart);
+    public class IntSliderConfigItem(ConfigEntry<int> entry, bool requiresRestart) : BaseValueConfigItem<int>(entry);
 
     public class FloatSliderConfigItem : BaseValueConfigItem<float>
     {
-        public FloatSliderConfigItem(ConfigEntry<float> entry, bool requiresRestart) : base(entry, requiresRestart) { }
+        public FloatSliderConfigItem(ConfigEntry<float> entry, bool requiresRestart) : base(entry) { }
 
-        public FloatSliderConfigItem(ConfigEntry<float> entry, Options.FloatSliderOptions options) : base(entry, options.RequiresRestart) { }
+        public FloatSliderConfigItem(ConfigEntry<float> entry, Options.FloatSliderOptions options) : base(entry) { }
     }
 
-    public class TextInputFieldConfigItem(ConfigEntry<string> entry, bool requiresRestart) : BaseValueConfigItem<string>(entry, requiresRestart);
+    public class TextInputFieldConfigItem(ConfigEntry<string> entry, bool requiresRestart) : BaseValueConfigItem<string>(entry);
 
-    public class HexColorInputFieldConfigItem(ConfigEntry<string> entry, bool requiresRestart) : BaseValueConfigItem<string>(entry, requiresRestart);
+    public class HexColorInputFieldConfigItem(ConfigEntry<string> entry, bool requiresRestart) : BaseValueConfigItem<string>(entry);
 
-    public class TextDropDownConfigItem(ConfigEntry<string> entry, bool requiresRestart) : BaseValueConfigItem<string>(entry, requiresRestart);
+    public class TextDropDownConfigItem(ConfigEntry<string> entry, bool requiresRestart) : BaseValueConfigItem<string>(entry);
 
     public class GenericButtonConfigItem : BaseConfigItem
     {
         private readonly Action buttonAction;
-        public string ButtonText { get; }
 
         public GenericButtonConfigItem(string section, string name, string description, string buttonText, Action buttonAction)
         {
             Section = section;
             Name = name;
             Description = description;
-            ButtonText = buttonText;
             this.buttonAction = buttonAction;
         }
 

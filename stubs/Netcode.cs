@@ -11,7 +11,6 @@ namespace Unity.Netcode
     public abstract class NetworkBehaviour : MonoBehaviour
     {
         public bool IsServer => NetworkManager.Singleton != null && NetworkManager.Singleton.IsServer;
-        public bool IsSpawned { get; internal set; }
         public NetworkObject NetworkObject => GetComponent<NetworkObject>();
 
         public virtual void OnNetworkSpawn() { }
@@ -21,24 +20,18 @@ namespace Unity.Netcode
 
     public class NetworkObject : MonoBehaviour
     {
-        public bool IsSpawned { get; private set; }
-
         public void Spawn(bool destroyWithScene = false)
         {
-            IsSpawned = true;
             foreach (var behaviour in GetComponentsInChildren<NetworkBehaviour>(true))
             {
-                behaviour.IsSpawned = true;
                 behaviour.OnNetworkSpawn();
             }
         }
 
         public void Despawn(bool destroy = true)
         {
-            IsSpawned = false;
             foreach (var behaviour in GetComponentsInChildren<NetworkBehaviour>(true))
             {
-                behaviour.IsSpawned = false;
                 behaviour.OnNetworkDespawn();
             }
             if (destroy)
@@ -68,7 +61,6 @@ namespace Unity.Netcode
         public static NetworkManager Singleton { get; private set; }
         public NetworkConfig NetworkConfig { get; } = new();
         public bool IsServer { get; set; } = true;
-        public bool IsHost => IsServer;
 
         private void Awake() => Singleton = this;
     }

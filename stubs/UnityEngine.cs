@@ -138,8 +138,6 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object =>
             Scene.Objects.Where(o => o.activeInHierarchy && !o.IsPrefab).SelectMany(o => o.components).OfType<T>().ToArray();
-
-        public static T FindObjectOfType<T>() where T : Object => FindObjectsOfType<T>().FirstOrDefault();
     }
 
     /// <summary>Fields with this attribute are not copied by Instantiate.</summary>
@@ -181,8 +179,6 @@ namespace UnityEngine
         }
 
         public void SetActive(bool value) => activeSelf = value;
-
-        public bool CompareTag(string t) => tag == t;
 
         public Component AddComponent(Type type)
         {
@@ -269,7 +265,7 @@ namespace UnityEngine
         public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) => gameObject.GetComponentsInChildren(includeInactive, result);
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [NotCloned] internal Transform parentField;
         [NotCloned] internal readonly List<Transform> children = new();
@@ -282,10 +278,6 @@ namespace UnityEngine
             get => parent == null ? localPosition : parent.position + localPosition;
             set => localPosition = parent == null ? value : value - parent.position;
         }
-
-        public int childCount => children.Count;
-
-        public Transform GetChild(int index) => children[index];
 
         public void SetParent(Transform newParent)
         {
@@ -310,8 +302,6 @@ namespace UnityEngine
             }
             return current;
         }
-
-        public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
 
     public class RectTransform : Component
@@ -525,8 +515,6 @@ namespace UnityEngine
 
     public static class Debug
     {
-        public static void Log(object message) => Console.WriteLine(message);
-        public static void LogError(object message) => Console.Error.WriteLine(message);
         public static void LogException(Exception exception) => Console.Error.WriteLine(exception);
     }
 
@@ -666,7 +654,6 @@ namespace UnityEngine
     public class Light : Behaviour
     {
         public Color color { get; set; } = Color.white;
-        public float intensity { get; set; } = 1;
     }
 
     public class RuntimeAnimatorController : Object { }
@@ -678,7 +665,6 @@ namespace UnityEngine
         [NotCloned] private readonly Dictionary<string, int> triggers = new();
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public void SetFloat(string name, float value) => parameters[name] = value;
-        public float GetFloat(string name) => parameters.TryGetValue(name, out var v) ? (float)v : 0;
         public void SetBool(string name, bool value) => parameters[name] = value;
         public bool GetBool(string name) => parameters.TryGetValue(name, out var v) && (bool)v;
         public void SetTrigger(string name) => triggers[name] = TriggerCount(name) + 1;
