@@ -18,19 +18,10 @@ namespace MuzikaGromche.Tests;
 /// </summary>
 public class JobTests : GameTest
 {
-    /// <summary>Only the named track has a weight.</summary>
-    private static void OnlyTrack(string name)
-    {
-        foreach (var track in Plugin.Tracks.Where(t => t.Weight != null))
-        {
-            track.Weight!.Value = track.Name == name ? 50 : 0;
-        }
-    }
-
     /// <summary>A Jester with the named track loaded, in its box.</summary>
     private static (JesterAI, MuzikaGromcheJesterNetworkBehaviour) Spawn(string track, float distance = 20)
     {
-        OnlyTrack(track);
+        TestGame.WeighOnly(track);
         var jester = TestGame.SpawnJester(distance);
         var music = jester.GetComponent<MuzikaGromcheJesterNetworkBehaviour>();
         Assert.True(TestGame.StepUntil(() => music.CurrentTrack?.LoadedLoop != null, 1));
@@ -67,7 +58,7 @@ public class JobTests : GameTest
         var (_, music) = Spawn("Kach");
         Assert.Equal("Kach", music.CurrentTrack!.Name);
 
-        OnlyTrack("Arcane");
+        TestGame.WeighOnly("Arcane");
         TestGame.Step(2);
         Assert.Equal("Arcane", music.CurrentTrack!.Name);
     }

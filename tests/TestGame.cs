@@ -49,6 +49,15 @@ public static class TestGame
         return true;
     }
 
+    /// <summary>Weight 50 for the named tracks, 0 for every other.</summary>
+    public static void WeighOnly(params string[] names)
+    {
+        foreach (var track in Plugin.Tracks.Where(t => t.Weight != null))
+        {
+            track.Weight!.Value = names.Contains(track.Name) ? 50 : 0;
+        }
+    }
+
     public static JesterAI SpawnJester(float distance = 20)
     {
         var round = RoundManager.Instance;

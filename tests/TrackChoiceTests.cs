@@ -10,10 +10,7 @@ public class TrackChoiceTests : GameTest
     /// <summary>Weight 50 for the named tracks, 0 for every other; then the names of <paramref name="draws"/> choices.</summary>
     private static HashSet<string> Draw(string[] weighted, int draws = 300)
     {
-        foreach (var track in Plugin.Tracks.Where(t => t.Weight != null))
-        {
-            track.Weight!.Value = weighted.Contains(track.Name) ? 50 : 0;
-        }
+        TestGame.WeighOnly(weighted);
         UnityEngine.Random.InitState(42);
         return Enumerable.Range(0, draws).Select(_ => Plugin.ChooseTrack().Name).ToHashSet();
     }
