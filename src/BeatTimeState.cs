@@ -84,11 +84,11 @@ internal class BeatTimeState
             }
         }
         var factor = Config.ReduceVFXAndHideLyrics.Value ? ReducedVisualEffectsFactor : 1f;
-        if (track.DrunknessLoopOffsetTimeSeries.Interpolate(SeriesBeat(clock)) is float drunkness)
+        if (SeriesValue(track.DrunknessLoopOffsetTimeSeries, clock) is float drunkness)
         {
             events.Add(new DrunkEvent(drunkness * factor));
         }
-        if (track.CondensationLoopOffsetTimeSeries.Interpolate(SeriesBeat(clock)) is float condensation)
+        if (SeriesValue(track.CondensationLoopOffsetTimeSeries, clock) is float condensation)
         {
             events.Add(new CondensationEvent(condensation * factor));
         }
@@ -110,9 +110,19 @@ internal class BeatTimeState
     }
 
     /// <summary>
-    /// The clock's beat within the current pass of the loop, or in the intro.
+    /// The series' value at the clock's beat within the current pass of the loop, or in the intro. Past the
+    /// series' last keyframe of a pass, it is read one loop length earlier, so that a lead-in before beat 0
+    /// plays before every pass.
     /// </summary>
-    private float SeriesBeat(float clock) => clock < 0 ? clock : clock % track.Beats;
+    private float? SeriesValue(TimeSeries<float> series, float clock)
+    {
+        var beat = clock < 0 ? clock : clock % track.Beats;
+        if (clock >= 0 && series.Length > 0 && beat > series.Beats[^1])
+        {
+            beat -= track.Beats;
+        }
+        return series.Interpolate(beat);
+    }
 
     private SetLightsColorEvent GetLightsColor(float clock)
     {

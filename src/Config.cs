@@ -218,7 +218,15 @@ namespace MuzikaGromche
                 else
                 {
                     var hexColors = customPaletteEntries.Select(entry => entry.Value).Take(size).ToArray();
-                    PaletteOverride = Palette.Parse(hexColors);
+                    try
+                    {
+                        PaletteOverride = Palette.Parse(hexColors);
+                    }
+                    catch (FormatException e)
+                    {
+                        Plugin.Log.LogError($"Unable to parse palette: {e}");
+                        PaletteOverride = null;
+                    }
                 }
             }
         }

@@ -166,7 +166,10 @@ namespace MuzikaGromche
               case FlickerLightsEvent:
                 // Probably only works locally, but that's cool as it is.
                 RoundManager.Instance.FlickerLights(true, false);
-                ViaBehaviour.Instance.Flicker();
+                if (canPlayerHearMusic)
+                {
+                  ViaBehaviour.Instance.Flicker();
+                }
                 break;
               case LyricsEvent @event:
                 if (!canPlayerHearMusic)

@@ -87,14 +87,14 @@ public class Plugin : BaseUnityPlugin
     }
 
     /// <summary>
-    /// For vanilla compat mode: a track whose WindUpTimer is close to the Jester's timer and not below it.
-    /// Null when every WindUpTimer is below the timer.
+    /// For vanilla compat mode: a track of non-zero weight whose WindUpTimer is close to the Jester's timer and
+    /// not below it. Null when no such track's WindUpTimer is at or above the timer.
     /// </summary>
     public static IAudioTrack? ChooseTrackCompat(float timer)
     {
         var tracks = SelectableTracks()
-            .SelectMany(track => track.GetTracks().Select(part => (part, track.Weight?.Value ?? 0)))
-            .Where(pair => pair.part.WindUpTimer >= timer)
+            .SelectMany(track => track.GetTracks().Select(part => (part, weight: track.Weight?.Value ?? 0)))
+            .Where(pair => pair.weight > 0 && pair.part.WindUpTimer >= timer)
             .ToList();
         if (tracks.Count == 0)
         {

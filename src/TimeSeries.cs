@@ -12,10 +12,14 @@ public class TimeSeries<T>
     public T[] Values { get; }
     public int Length => Beats.Length;
 
+    /// <summary>
+    /// Keeps the keyframes in the order of their beats, whatever order they are written in.
+    /// </summary>
     public TimeSeries(float[] times, T[] values)
     {
-        Beats = times;
-        Values = values;
+        var order = Enumerable.Range(0, times.Length).OrderBy(i => times[i]).ToArray();
+        Beats = order.Select(i => times[i]).ToArray();
+        Values = order.Select(i => values[i]).ToArray();
     }
 
     public override string ToString() => $"TimeSeries[{string.Join(", ", Beats.Zip(Values, (beat, value) => $"{beat}: {value}"))}]";

@@ -324,7 +324,10 @@ public class RoundManager : NetworkBehaviour
         return enemyType.PowerLevel > currentMaxInsidePower - currentEnemyPower || enemyType.numberSpawned >= enemyType.MaxCount;
     }
 
-    /// <summary>Generates a floor: one kitchen tile with two powered lights, and a vent.</summary>
+    /// <summary>
+    /// Generates a floor: a kitchen tile with two powered lights, a mineshaft start tile with two spotlights that
+    /// have no animator (and an audio source elsewhere in the tile), and a vent.
+    /// </summary>
     public EnemyVent GenerateNewFloor()
     {
         var prefab = new GameObject("KitchenTile", typeof(Tile)) { IsPrefab = true };
@@ -336,8 +339,16 @@ public class RoundManager : NetworkBehaviour
             bulb.GetComponent<Light>().color = new Color(1, 0.9f, 0.7f);
             bulb.transform.SetParent(light.transform);
         }
-        var tile = Instantiate(prefab);
-        tile.GetComponent<Tile>().AddTriggerVolume();
+        var mineshaft = new GameObject("MineshaftStartTile", typeof(Tile)) { IsPrefab = true };
+        foreach (var name in new[] { "Cylinder.001 (1)", "Cylinder.001 (2)" })
+        {
+            new GameObject(name, typeof(Light)).transform.SetParent(mineshaft.transform);
+        }
+        new GameObject("ElevatorAudio", typeof(AudioSource)).transform.SetParent(mineshaft.transform);
+        foreach (var tile in new[] { Instantiate(prefab), Instantiate(mineshaft) })
+        {
+            tile.GetComponent<Tile>().AddTriggerVolume();
+        }
         RefreshLightsList();
         return new GameObject("VentEntrance", typeof(EnemyVent)).GetComponent<EnemyVent>();
     }

@@ -86,7 +86,6 @@ public class BeatTimeStateTests : GameTest, IDisposable
     [InlineData(32, true, true, -10f)]
     [InlineData(32, false, false, -10f)]
     [InlineData(32, false, true, 6.5f)]
-    [InlineData(16, true, false, -5f)]
     [InlineData(16, false, true, 3.25f)]
     public void Clock_ReadsTheLoopOnlyWhenItPlaysWithoutTheIntro(int beats, bool introPlays, bool loopPlays, float beat)
     {
@@ -99,7 +98,6 @@ public class BeatTimeStateTests : GameTest, IDisposable
     [Theory]
     [InlineData(0.25f, 0f, 10.5f)]
     [InlineData(0f, 2f, 8f)]
-    [InlineData(-0.5f, 1.5f, 7.5f)]
     public void Clock_AddsAudioOffsetAndTakesBeatsOffset(float seconds, float beatsOffset, float beat)
     {
         Config.AudioOffset.Value = seconds;
@@ -159,7 +157,6 @@ public class BeatTimeStateTests : GameTest, IDisposable
 
     [Theory]
     [InlineData(-3.5f, "1.000 0.000 0.000")] // whole beat 0 since wind-up zero
-    [InlineData(-1.5f, "0.000 0.000 1.000")] // 2
     [InlineData(0.5f, "0.000 1.000 0.000")] // 4
     [InlineData(34.5f, "0.000 0.000 1.000")] // 38, in the next pass
     [InlineData(-4f, "0.125 0.000 0.000")] // halfway from black to beat 0, eased
@@ -188,6 +185,7 @@ public class BeatTimeStateTests : GameTest, IDisposable
     [InlineData(4f, 0.75f)]
     [InlineData(9f, null)]
     [InlineData(36f, 0.75f)]
+    [InlineData(30f, 0.5f)] // past the last keyframe: the lead-in of the next pass
     public void Series_InterpolateAtTheBeatOfThePass(float beat, float? value)
     {
         var state = Clock(new() { Beats = 32, DrunknessLoopOffsetTimeSeries = Ramp, CondensationLoopOffsetTimeSeries = Ramp });

@@ -67,18 +67,21 @@ public class JobTests : GameTest
     public void VanillaCompatMode_ChoosesTrackFromJesterTimer()
     {
         TestGame.Item<BoolCheckBoxConfigItem>("General", "Vanilla Compat Mode").Value = true;
-        var jester = TestGame.SpawnJester();
-        var music = jester.GetComponent<MuzikaGromcheJesterNetworkBehaviour>();
+        // Every Jester timer lies between 35 and 40 s: only RiseAndShine's (59.87 s) is not below it, though
+        // the host's weighted choice would hardly ever pick it.
+        TestGame.WeighOnly("DiscoKapot", "MoyaZhittya", "RiseAndShine");
+        Plugin.Tracks.Single(t => t.Name == "RiseAndShine").Weight!.Value = 1;
+        UnityEngine.Random.InitState(1);
+        var music = TestGame.SpawnJester().GetComponent<MuzikaGromcheJesterNetworkBehaviour>();
         TestGame.Step(2);
-        Assert.InRange(music.CurrentTrack!.WindUpTimer, jester.popUpTimer, jester.popUpTimer + 5);
+        Assert.Equal("RiseAndShine", music.CurrentTrack?.Name);
     }
 
     [Fact]
-    public void Audio_LoadedBesideDll_ClearedAtRoundEnd()
+    public void Audio_LoadedBesideDllForTheChosenTrack_ClearedAtRoundEnd()
     {
         var track = Plugin.FindTrackNamed("BeefLiver1")!;
-        AudioClipsCacheManager.LoadAudioTrack(track);
-        TestGame.Step();
+        Spawn("BeefLiver");
         Assert.Equal(24, track.LoadedLoop!.length, 1);
 
         RoundManager.Instance.DespawnPropsAtEndOfRound();
@@ -134,34 +137,40 @@ public class JobTests : GameTest
         Assert.True(RoundManager.Instance.allPoweredLightsAnimators[0].TriggerCount("Flicker") > flickers);
         Assert.True(TestGame.StepUntil(() => music.CurrentTrack!.Palette.Colors.Contains(light.color), 2));
 
-        music.Stop();
+        Assert.True(TestGame.StepUntil(() => jester.currentBehaviourStateIndex == 0));
+        TestGame.Step();
         Assert.Equal(initial, light.color);
         Assert.False(disco.GetBool("on"));
     }
 
-    [Fact]
-    public void Lyrics_ShowInTooltip_UnlessHidden()
+    [Theory]
+    [InlineData(false)]
+    [InlineData(true)]
+    public void Lyrics_ShowInTooltip_UnlessHidden(bool hidden)
     {
+        TestGame.Item<BoolCheckBoxConfigItem>("General", "Reduce Visual Effects, Hide Lyrics").Value = hidden;
         var tip = HUDManager.Instance.tipsPanelBody;
-        var (_, _) = Spawn("MuzikaGromche");
-        Assert.True(TestGame.StepUntil(() => tip.text.StartsWith("Devchata")));
-
-        Config.ReduceVFXAndHideLyrics.Value = true;
-        Plugin.DisplayLyrics("hidden");
-        Assert.NotEqual("hidden", tip.text);
+        tip.text = "";
+        var (_, music) = Spawn("MuzikaGromche");
+        Assert.Equal(!hidden, TestGame.StepUntil(() => tip.text.StartsWith("Devchata"), 30));
+        Assert.True(music.IntroAudioSource.isPlaying || music.LoopAudioSource.isPlaying);
     }
 
     [Fact]
-    public void ScreenFilters_FollowTrack_AndConfigSlider()
+    public void ScreenFilters_FollowTrack_AndConfigSliders()
     {
-        var filter = HUDManager.Instance.drunknessFilter;
-        var (jester, _) = Spawn("MuzikaGromche");
+        var (filter, condensation) = (HUDManager.Instance.drunknessFilter, HUDManager.Instance.helmetCondensationMaterial);
+        Spawn("Arcane", 120);
         Assert.True(TestGame.StepUntil(() => filter.weight > 0.1f));
         Assert.True(TestGame.StepUntil(() => filter.weight == 0, 10));
+        Assert.True(TestGame.StepUntil(() => condensation.color.a > 0.1f));
+        Assert.True(TestGame.StepUntil(() => condensation.color.a == 0, 10));
 
         TestGame.Item<FloatSliderConfigItem>("Screen Filters", "Drunkness Level").Value = 1;
+        TestGame.Item<FloatSliderConfigItem>("Screen Filters", "Condensation Level").Value = 0.2f;
         TestGame.Step();
         Assert.Equal(1, filter.weight);
+        Assert.Equal(0.2f, condensation.color.a);
     }
 
     [Fact]
@@ -187,6 +196,14 @@ public class JobTests : GameTest
         RoundManager.Instance.GenerateNewFloor();
         var tile = GameObject.Find("KitchenTile(Clone)");
         Assert.Equal("Point Light (4) (Patched)", tile.transform.Find("PoweredLightTypeB").GetComponent<Animator>().runtimeAnimatorController.name);
+
+        // A spotlight without an animator gets the tag, an animator, the light sounds and an audio source.
+        var spotlight = GameObject.Find("MineshaftStartTile(Clone)").transform.Find("Cylinder.001 (2)").gameObject;
+        Assert.Equal("PoweredLight", spotlight.tag);
+        Assert.Equal("MineshaftStartTileSpotlight (New)", spotlight.GetComponent<Animator>().runtimeAnimatorController.name);
+        Assert.Equal("LightFlicker", spotlight.GetComponent<PlayAudioAnimationEvent>().audioClip3.name);
+        Assert.NotNull(spotlight.GetComponent<AudioSource>());
+        Assert.Contains(spotlight.GetComponent<Animator>(), RoundManager.Instance.allPoweredLightsAnimators);
     }
 
     [Fact]
@@ -214,17 +231,32 @@ public class JobTests : GameTest
     }
 
     [Fact]
-    public void Keyboard_FollowsLights_AndGetsItsOwnLightingBack()
+    public void Keyboard_FollowsLightsAndFlickersWhileHeard_AndGetsItsOwnLightingBackAtRoundEnd()
     {
+        Thread.Sleep(1500); // a flicker's animation runs in real time: lets an earlier one end
         var keyboard = StandInGame.Keyboard;
         var own = keyboard.Lighting;
-        var (jester, music) = Spawn("Arcane");
-        Assert.True(TestGame.StepUntil(() => jester.currentBehaviourStateIndex == 2));
-        TestGame.Step(30);
-        Assert.True(SpinWait.SpinUntil(() => keyboard.Lighting.Effect == 1 && keyboard.Lighting.Hue != own.Hue, 3000));
+        var animator = RoundManager.Instance.allPoweredLightsAnimators[0];
+        bool StepToFlicker()
+        {
+            var flickers = animator.TriggerCount("Flicker");
+            return TestGame.StepUntil(() => animator.TriggerCount("Flicker") > flickers);
+        }
 
-        Thread.Sleep(1500); // a flicker's animation runs in real time
-        music.Stop();
+        // 190 m away: out of the music's reach until the chase brings the Jester closer.
+        var (jester, _) = Spawn("Arcane", 190);
+        Assert.True(StepToFlicker());
+        Assert.False(SpinWait.SpinUntil(() => keyboard.Lighting != own, 500));
+
+        Assert.True(TestGame.StepUntil(() => jester.currentBehaviourStateIndex == 2));
+        Assert.True(StepToFlicker());
+        Assert.True(SpinWait.SpinUntil(() => keyboard.Lighting.Effect == 1 && keyboard.Lighting.Hue != own.Hue, 3000));
+        Assert.True(SpinWait.SpinUntil(() => keyboard.Lighting.Brightness == 0, 1000));
+        Assert.True(SpinWait.SpinUntil(() => keyboard.Lighting.Brightness == 255, 1000));
+
+        Assert.True(StepToFlicker());
+        RoundManager.Instance.DespawnPropsAtEndOfRound();
+        Thread.Sleep(1500);
         Assert.True(SpinWait.SpinUntil(() => keyboard.Lighting == own, 3000));
     }
 

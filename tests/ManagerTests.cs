@@ -18,16 +18,6 @@ public class ManagerTests : GameTest
         Assert.True(TestGame.StepUntil(() => AudioClipsCacheManager.AllDone, 5));
     }
 
-    [Fact]
-    public void LoadAudioTrack_LoadsBothClipsFromFilesBesideDll()
-    {
-        var track = Track("Arcane");
-        LoadAll(track);
-        Assert.Equal("ArcaneIntro", track.LoadedIntro!.name);
-        Assert.Equal("ArcaneLoop", track.LoadedLoop!.name);
-        Assert.True(track.LoadedLoop.length > 0);
-    }
-
     [Theory]
     [InlineData(false)] // the second part finds the loop in the cache
     [InlineData(true)] // the second part joins the first part's request

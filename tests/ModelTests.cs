@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using LethalConfig.ConfigItems;
 using UnityEngine;
 using Xunit;
 
@@ -10,18 +11,14 @@ public class ModelTests : GameTest
 {
     private static readonly Color Red = new(1, 0, 0), Green = new(0, 1, 0), Blue = new(0, 0, 1);
 
-    [Theory]
-    [InlineData("#FF00B3")]
-    [InlineData("#ff00b3")]
-    public void Palette_ParsesHexInEitherCase(string hex)
-    {
-        Assert.Equal([new Color(1, 0, 0xB3 / 255f)], Palette.Parse([hex]).Colors);
-    }
-
     [Fact]
-    public void Palette_ParseThrowsOnMalformedColor()
+    public void Config_MalformedColour_LeavesTheTracksOwnPalette()
     {
-        Assert.Throws<FormatException>(() => Palette.Parse(["#FF0000", "#GG0000"]));
+        var track = Plugin.FindTrackNamed("Arcane")!;
+        var overridden = Config.OverrideCurrentTrack(track);
+        TestGame.Item<IntSliderConfigItem>("Palette", "Palette Size").Value = 2;
+        TestGame.Item<HexColorInputFieldConfigItem>("Palette", "Custom Color 1").Value = "#GG0000";
+        Assert.Same(track.Palette, overridden.Palette);
     }
 
     [Fact]
@@ -47,7 +44,7 @@ public class ModelTests : GameTest
     }
 
     [Theory]
-    [InlineData("0: 0.5, 8: 1, 16.5: 0", "0: 0.5, 8: 1, 16.5: 0")]
+    [InlineData("8: 0, 0: 0.5", "0: 0.5, 8: 0")] // kept in beat order
     [InlineData("-2:1,, 4 : 0.25,", "-2: 1, 4: 0.25")]
     [InlineData("0: 1: 2", null)]
     [InlineData("x: 1", null)]

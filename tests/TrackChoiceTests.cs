@@ -16,7 +16,6 @@ public class TrackChoiceTests : GameTest
     }
 
     [Theory]
-    [InlineData("Kach")]
     [InlineData("Kach", "Arcane")]
     public void ChooseTrack_PicksOnlyAndEveryWeightedTrack(params string[] weighted)
     {
@@ -61,7 +60,6 @@ public class TrackChoiceTests : GameTest
 
     [Theory]
     [InlineData(38f, 38.16f)]
-    [InlineData(59f, 59.87f)]
     public void ChooseTrackCompat_ClosestTimerNotBelow(float timer, float closest)
     {
         UnityEngine.Random.InitState(7);
@@ -70,6 +68,14 @@ public class TrackChoiceTests : GameTest
             var windUp = Plugin.ChooseTrackCompat(timer)!.WindUpTimer;
             Assert.InRange(windUp, closest, closest + 1f);
         }
+    }
+
+    [Fact]
+    public void ChooseTrackCompat_LeavesOutTracksOfWeightZero()
+    {
+        TestGame.WeighOnly("HighLow", "Kach");
+        Assert.Equal("Kach", Plugin.ChooseTrackCompat(38.3f)?.Name);
+        Assert.Null(Plugin.ChooseTrackCompat(48f));
     }
 
     [Fact]

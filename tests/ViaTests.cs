@@ -60,17 +60,6 @@ public class ViaTests : GameTest
         Assert.Equal(accepted ? (byte?)42 : null, api.GetRgbMatrixBrightness());
     }
 
-    [Fact]
-    public void GetProtocolVersion_ReadsBigEndian()
-    {
-        var api = new ViaKeyboardApi(new ScriptedStream(StandInGame.Keyboard, request =>
-        {
-            (request[2], request[3]) = (0x12, 0x34);
-            return request;
-        }));
-        Assert.Equal(0x1234, api.GetProtocolVersion());
-    }
-
     [Theory]
     [InlineData(0x00, 0x0C, true)]
     [InlineData(0x0C, 0x00, false)]

@@ -102,8 +102,9 @@ internal class ViaDeviceDelegate : IDevicePoolDelegate, ILightshow
     public void SetBrightnessOverride(byte? brightness)
     {
         brightnessOverride = brightness;
-        // Any override switches the device to the static effect, so a single color is shown.
-        effectOverride = (byte?) ViaEffectMode.Static;
+        // An override switches the device to the static effect, so a single color is shown; clearing it
+        // leaves the static effect only while a color is set.
+        effectOverride = brightness is null && color is null ? null : (byte?) ViaEffectMode.Static;
         Notify();
     }
 
