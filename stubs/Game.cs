@@ -74,10 +74,7 @@ public class SelectableLevel
 
 public class EnemyVent : MonoBehaviour
 {
-    public bool occupied;
     public EnemyType enemyType;
-    public int enemyTypeIndex;
-    public float spawnTime;
 }
 
 public class PlayAudioAnimationEvent : MonoBehaviour
@@ -297,7 +294,7 @@ public class RoundManager : NetworkBehaviour
         }
         var index = GetRandomWeightedIndex(weights, EnemySpawnRandom);
         var enemyType = currentLevel.Enemies[index].enemyType;
-        (vent.enemyType, vent.enemyTypeIndex, vent.spawnTime, vent.occupied) = (enemyType, index, spawnTime, true);
+        vent.enemyType = enemyType;
         currentEnemyPower += enemyType.PowerLevel;
         enemyType.numberSpawned += 1;
         return true;

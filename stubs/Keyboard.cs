@@ -46,13 +46,10 @@ public class VirtualFrameworkKeyboard : HidDevice
     public override int ProductID => 0x12;
     public override int ReleaseNumberBcd => 0x0100;
     public override string GetFileSystemName() => DevicePath;
-    public override string GetFriendlyName() => "Framework Laptop Keyboard (virtual)";
     public override int GetMaxInputReportLength() => ReportLength;
     public override int GetMaxOutputReportLength() => ReportLength;
     public override int GetMaxFeatureReportLength() => 0;
     public override byte[] GetRawReportDescriptor() => (byte[])ReportDescriptor.Clone();
-
-    protected override DeviceStream OpenDeviceAndRestrictAccess(OpenConfiguration openConfig) => OpenDeviceDirectly(openConfig);
 
     protected override DeviceStream OpenDeviceDirectly(OpenConfiguration openConfig) => new VirtualHidStream(this);
 

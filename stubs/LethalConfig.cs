@@ -13,12 +13,11 @@ namespace LethalConfig
     public static class LethalConfigManager
     {
         public static List<BaseConfigItem> Items { get; } = new();
-        public static HashSet<ConfigEntryBase> SkippedAutoGen { get; } = new();
 
         public static void AddConfigItem(BaseConfigItem configItem) => Items.Add(configItem);
 
         /// <summary>The entry is not shown in the menu unless an item is added for it.</summary>
-        public static void SkipAutoGenFor(ConfigEntryBase configEntry) => SkippedAutoGen.Add(configEntry);
+        public static void SkipAutoGenFor(ConfigEntryBase configEntry) { }
 
         public static BaseConfigItem Find(string section, string name) =>
             Items.LastOrDefault(item => item.Section == section && item.Name == name);
@@ -41,7 +40,6 @@ namespace LethalConfig.ConfigItems
     {
         public string Section { get; protected set; }
         public string Name { get; protected set; }
-        public string Description { get; protected set; }
     }
 
     public abstract class BaseValueConfigItem<T> : BaseConfigItem
@@ -53,7 +51,6 @@ namespace LethalConfig.ConfigItems
             Entry = entry;
             Section = entry.Definition.Section;
             Name = entry.Definition.Key;
-            Description = entry.Description.Description;
         }
 
         /// <summary>What the player sets in the menu.</summary>
@@ -85,7 +82,6 @@ namespace LethalConfig.ConfigItems
         {
             Section = section;
             Name = name;
-            Description = description;
             this.buttonAction = buttonAction;
         }
 

@@ -15,9 +15,9 @@ namespace LobbyCompatibility
 
 namespace LobbyCompatibility.Enums
 {
-    public enum CompatibilityLevel { ClientOnly, ServerOnly, Everyone, ClientOptional }
+    public enum CompatibilityLevel { Everyone }
 
-    public enum VersionStrictness { None, Major, Minor, Patch }
+    public enum VersionStrictness { Patch }
 }
 
 namespace LobbyCompatibility.Features

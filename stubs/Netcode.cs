@@ -60,16 +60,13 @@ namespace Unity.Netcode
     {
         public static NetworkManager Singleton { get; private set; }
         public NetworkConfig NetworkConfig { get; } = new();
-        public bool IsServer { get; set; } = true;
+        public bool IsServer { get; } = true;
 
         private void Awake() => Singleton = this;
     }
 
     [AttributeUsage(AttributeTargets.Method)]
-    public class ServerRpcAttribute : Attribute
-    {
-        public bool RequireOwnership { get; set; } = true;
-    }
+    public class ServerRpcAttribute : Attribute { }
 
     [AttributeUsage(AttributeTargets.Method)]
     public class ClientRpcAttribute : Attribute { }

@@ -14,7 +14,7 @@ using System.Reflection;
 namespace UnityEngine
 {
     [Flags]
-    public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
+    public enum HideFlags { HideAndDontSave = 61 }
 
     public class Object
     {
@@ -22,8 +22,6 @@ namespace UnityEngine
         public virtual string name { get => objectName; set => objectName = value; }
         public HideFlags hideFlags { get; set; }
         internal bool destroyed;
-
-        public override string ToString() => $"{name} ({GetType().Name})";
 
         // Like Unity, a destroyed object compares equal to null.
         public static bool operator ==(Object a, Object b) => (a is null || a.destroyed) ? (b is null || b.destroyed) : ReferenceEquals(a, b);
@@ -156,15 +154,12 @@ namespace UnityEngine
         public string tag { get; set; } = "Untagged";
         public bool activeSelf { get; internal set; } = true;
         public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
-        public GameObject gameObject => this;
 
         private bool isPrefab;
         /// <summary>
         /// A prefab is an asset, not a live object: Awake, Update and Find pass it by. Set by the host.
         /// </summary>
         public bool IsPrefab { get => isPrefab || (transform.parent != null && transform.parent.gameObject.IsPrefab); set => isPrefab = value; }
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name, params Type[] components)
         {
@@ -177,8 +172,6 @@ namespace UnityEngine
                 AddComponent(type);
             }
         }
-
-        public void SetActive(bool value) => activeSelf = value;
 
         public Component AddComponent(Type type)
         {
@@ -257,12 +250,8 @@ namespace UnityEngine
         public GameObject gameObject { get => gameObjectField; internal set => gameObjectField = value; }
         public Transform transform => gameObject.transform;
         public override string name { get => gameObject.name; set => gameObject.name = value; }
-        public string tag { get => gameObject.tag; set => gameObject.tag = value; }
         public T GetComponent<T>() => gameObject.GetComponent<T>();
-        public bool TryGetComponent<T>(out T component) => gameObject.TryGetComponent(out component);
-        public T GetComponentInChildren<T>() => gameObject.GetComponentInChildren<T>();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> result) => gameObject.GetComponentsInChildren(includeInactive, result);
     }
 
     public class Transform : Component
@@ -271,7 +260,7 @@ namespace UnityEngine
         [NotCloned] internal readonly List<Transform> children = new();
         public Vector3 localPosition { get; set; }
 
-        public Transform parent { get => parentField; set => SetParent(value); }
+        public Transform parent => parentField;
 
         public Vector3 position
         {
@@ -311,7 +300,7 @@ namespace UnityEngine
 
     public class Behaviour : Component
     {
-        public bool enabled { get; set; } = true;
+        public bool enabled { get; } = true;
         public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;
     }
 
@@ -391,14 +380,6 @@ namespace UnityEngine
             if (!coroutine.running)
             {
                 (coroutine.routine as IDisposable)?.Dispose();
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            foreach (var c in PlayerLoop.Coroutines.Where(c => c.owner == this).ToList())
-            {
-                StopCoroutine(c);
             }
         }
     }
@@ -540,7 +521,6 @@ namespace UnityEngine
             var delta = target - current;
             return delta.magnitude <= maxDistanceDelta ? target : current + delta.normalized * maxDistanceDelta;
         }
-        public override string ToString() => $"({x:F1}, {y:F1}, {z:F1})";
     }
 
     public struct Color
@@ -549,7 +529,6 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new(1, 1, 1);
         public static Color black => new(0, 0, 0);
-        public static Color clear => new(0, 0, 0, 0);
         public static Color Lerp(Color a, Color b, float t)
         {
             t = Mathf.Clamp01(t);
@@ -572,7 +551,6 @@ namespace UnityEngine
         public static bool operator !=(Color x, Color y) => !(x == y);
         public override bool Equals(object obj) => obj is Color c && this == c;
         public override int GetHashCode() => HashCode.Combine(r, g, b, a);
-        public override string ToString() => $"RGBA({r:F3}, {g:F3}, {b:F3}, {a:F3})";
     }
 
     public static class ColorUtility
@@ -600,14 +578,12 @@ namespace UnityEngine
     public static class Mathf
     {
         public static float Clamp(float value, float min, float max) => value < min ? min : value > max ? max : value;
-        public static int Clamp(int value, int min, int max) => value < min ? min : value > max ? max : value;
         public static float Clamp01(float value) => Clamp(value, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
         public static int FloorToInt(float f) => (int)MathF.Floor(f);
         public static int RoundToInt(float f) => (int)MathF.Round(f, MidpointRounding.ToEven);
         public static float Pow(float f, float p) => MathF.Pow(f, p);
         public static float Max(float a, float b) => a > b ? a : b;
-        public static float Min(float a, float b) => a < b ? a : b;
         public static bool Approximately(float a, float b) => MathF.Abs(b - a) < Math.Max(1E-06f * Math.Max(MathF.Abs(a), MathF.Abs(b)), float.Epsilon * 8);
     }
 
@@ -681,11 +657,11 @@ namespace UnityEngine
         public float alpha { get; set; } = 1;
     }
 
-    public enum AudioType { UNKNOWN = 0, ACC = 1, AIFF = 2, IT = 10, MOD = 12, MPEG = 13, OGGVORBIS = 14, S3M = 17, WAV = 20, XM = 21, XMA = 22, VAG = 23, AUDIOQUEUE = 24 }
+    public enum AudioType { OGGVORBIS = 14 }
 
-    public enum AudioSourceCurveType { CustomRolloff, SpatialBlend, ReverbZoneMix, Spread }
+    public enum AudioSourceCurveType { CustomRolloff }
 
-    public enum AudioRolloffMode { Logarithmic, Linear, Custom }
+    public enum AudioRolloffMode { }
 
     public class AudioClip : Object
     {
@@ -845,10 +821,7 @@ namespace UnityEngine.Rendering
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequestAsyncOperation
-    {
-        public bool isDone { get; internal set; }
-    }
+    public class UnityWebRequestAsyncOperation { }
 
     public class DownloadHandlerAudioClip
     {
@@ -868,12 +841,11 @@ namespace UnityEngine.Networking
     /// </summary>
     public class UnityWebRequest : IDisposable
     {
-        public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
+        public enum Result { InProgress, Success, ConnectionError, DataProcessingError }
 
         public string url { get; }
         public bool isDone { get; private set; }
         public Result result { get; private set; } = Result.InProgress;
-        public string error { get; private set; }
         public DownloadHandlerAudioClip downloadHandler { get; internal set; }
 
         public UnityWebRequest(string url) => this.url = url;
@@ -890,23 +862,23 @@ namespace UnityEngine.Networking
                 downloadHandler.audioClip = new AudioClip { name = Path.GetFileNameWithoutExtension(path), length = (float)reader.TotalTime.TotalSeconds };
                 result = Result.Success;
             }
-            catch (FileNotFoundException e)
+            catch (FileNotFoundException)
             {
-                (result, error) = (Result.ConnectionError, e.Message);
+                result = Result.ConnectionError;
             }
-            catch (Exception e)
+            catch (Exception)
             {
-                (result, error) = (Result.DataProcessingError, e.Message);
+                result = Result.DataProcessingError;
             }
             isDone = true;
-            return new UnityWebRequestAsyncOperation { isDone = true };
+            return new UnityWebRequestAsyncOperation();
         }
 
         public void Abort()
         {
             if (!isDone)
             {
-                (result, error, isDone) = (Result.ConnectionError, "Request aborted", true);
+                (result, isDone) = (Result.ConnectionError, true);
             }
         }
 
