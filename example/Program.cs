@@ -1,7 +1,7 @@
 /*
  * The start: plays the host's part. It starts the stand-in game, whose BepInEx loads the plug-ins of this
- * program's folder (the plug-in's DLL with its placeholder art, and the LethalConfig and LobbyCompatibility
- * stand-ins), generates a level, spawns a Jester near the local player and steps frames through one
+ * program's folder (the plug-in's DLL with its placeholder art, and the LobbyCompatibility stand-in; the
+ * LethalConfig stand-in is no plug-in), generates a level, spawns a Jester near the local player and steps frames through one
  * encounter, printing what a player would see and hear.
  */
 using System;
@@ -16,7 +16,7 @@ const float DeltaTime = 1 / 60f;
 
 // The plug-in's keyboard code writes a line on every frame: a line among the last few printed is not shown again.
 Console.SetOut(new RepeatFoldingWriter(Console.Out));
-UnityEngine.Random.InitState(args.Length > 0 ? int.Parse(args[0]) : 26);
+UnityEngine.Random.InitState(args.Length > 0 ? int.Parse(args[0]) : 27);
 
 var folder = AppContext.BaseDirectory;
 StandInGame.Start(folder, Path.Combine(folder, "BepInEx", "config"));
