@@ -109,7 +109,7 @@ namespace MuzikaGromche
           else if (vanillaCompatMode)
           {
             float time = jester.CurrentTrack.WindUpTimer;
-            if (__instance.popUpTimer <= time)
+            if (__instance.popUpTimer <= time && jester.BeatTimeState == null)
             {
               jester.Play(__instance);
             }

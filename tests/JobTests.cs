@@ -67,14 +67,22 @@ public class JobTests : GameTest
     public void VanillaCompatMode_ChoosesTrackFromJesterTimer()
     {
         TestGame.Item<BoolCheckBoxConfigItem>("General", "Vanilla Compat Mode").Value = true;
-        // Every Jester timer lies between 35 and 40 s: only RiseAndShine's (59.87 s) is not below it, though
-        // the host's weighted choice would hardly ever pick it.
-        TestGame.WeighOnly("DiscoKapot", "MoyaZhittya", "RiseAndShine");
-        Plugin.Tracks.Single(t => t.Name == "RiseAndShine").Weight!.Value = 1;
+        // This Jester's timer is 36.24 s: only Durochka's (37 s) is not below it, though the host's weighted
+        // choice would hardly ever pick it. Its intro ends at the pop.
+        TestGame.WeighOnly("DiscoKapot", "MoyaZhittya", "Durochka");
+        Plugin.Tracks.Single(t => t.Name == "Durochka").Weight!.Value = 1;
         UnityEngine.Random.InitState(1);
-        var music = TestGame.SpawnJester().GetComponent<MuzikaGromcheJesterNetworkBehaviour>();
+        // Out of the music's reach, so that no keyboard flicker runs on into the next test.
+        var jester = TestGame.SpawnJester(190);
+        var music = jester.GetComponent<MuzikaGromcheJesterNetworkBehaviour>();
         TestGame.Step(2);
-        Assert.Equal("RiseAndShine", music.CurrentTrack?.Name);
+        Assert.Equal("Durochka", music.CurrentTrack?.Name);
+
+        // The track starts once an encounter: from the pop the loop plays on through the chase.
+        Assert.True(TestGame.StepUntil(() => jester.currentBehaviourStateIndex == 2));
+        TestGame.Step(60);
+        Assert.False(music.IntroAudioSource.isPlaying);
+        Assert.True(music.LoopAudioSource.isPlaying);
     }
 
     [Fact]
