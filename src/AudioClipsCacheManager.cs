@@ -36,34 +36,31 @@ internal static class AudioClipsCacheManager
 
         yield return new WaitUntil(() => requests.All(request => request.isDone));
 
-        // all requests and pending requests should be either successful or faulty
-        if (requests.All(request => request.result == UnityWebRequest.Result.Success))
+        // each successful request sets its clip, even where another request has failed
+        foreach (var request in requests.Where(request => request.result == UnityWebRequest.Result.Success))
         {
-            foreach (var request in requests)
+            // iterate over all pending requests
+            foreach (var (fileName, (r, setters)) in Requests)
             {
-                // iterate over all pending requests
-                foreach (var (fileName, (r, setters)) in Requests)
+                if (request != r)
                 {
-                    if (request != r)
-                    {
-                        continue;
-                    }
+                    continue;
+                }
 
-                    Plugin.Log.LogDebug("Audio clip loaded successfully: " + fileName);
-                    var clip = DownloadHandlerAudioClip.GetContent(request);
-                    Cache[fileName] = clip;
-                    foreach (var setter in setters)
-                    {
-                        setter(clip);
-                    }
+                Plugin.Log.LogDebug("Audio clip loaded successfully: " + fileName);
+                var clip = DownloadHandlerAudioClip.GetContent(request);
+                Cache[fileName] = clip;
+                foreach (var setter in setters)
+                {
+                    setter(clip);
                 }
             }
         }
-        else
+        if (requests.Any(request => request.result != UnityWebRequest.Result.Success))
         {
-            var urls = Requests.Values
-                .Where(tuple => tuple.request.result != UnityWebRequest.Result.Success)
-                .Select(tuple => tuple.request.GetUrl()).ToArray();
+            var urls = requests
+                .Where(request => request.result != UnityWebRequest.Result.Success)
+                .Select(request => request.GetUrl()).ToArray();
             Plugin.Log.LogError("Could not load audio file " + String.Join(", ", urls));
         }
 

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Text;
@@ -287,10 +288,10 @@ namespace MuzikaGromche
 
             AddOptionalValueOverride(fadeOutBeatEntry, t => t.FadeOutBeat, x => FadeOutBeatOverride = x);
             AddOptionalValueOverride(fadeOutDurationEntry, t => t.FadeOutDuration, x => FadeOutDurationOverride = x);
-            AddOptionalArrayOverride(flickerStrEntry, t => t.FlickerLightsTimeSeries, xs => FlickerLightsTimeSeriesOverride = xs, float.Parse, true);
-            AddOptionalArrayOverride(lyricsStrEntry, t => t.LyricsTimeSeries, xs => LyricsTimeSeriesOverride = xs, float.Parse, true);
-            AddOptionalTimeSeriesOverride(drunkStrEntry, t => t.DrunknessLoopOffsetTimeSeries, xs => DrunknessLoopOffsetTimeSeriesOverride = xs, float.Parse, f => f.ToString());
-            AddOptionalTimeSeriesOverride(condensationStrEntry, t => t.CondensationLoopOffsetTimeSeries, xs => CondensationLoopOffsetTimeSeriesOverride = xs, float.Parse, f => f.ToString());
+            AddOptionalArrayOverride(flickerStrEntry, t => t.FlickerLightsTimeSeries, xs => FlickerLightsTimeSeriesOverride = xs, s => float.Parse(s, CultureInfo.InvariantCulture), true);
+            AddOptionalArrayOverride(lyricsStrEntry, t => t.LyricsTimeSeries, xs => LyricsTimeSeriesOverride = xs, s => float.Parse(s, CultureInfo.InvariantCulture), true);
+            AddOptionalTimeSeriesOverride(drunkStrEntry, t => t.DrunknessLoopOffsetTimeSeries, xs => DrunknessLoopOffsetTimeSeriesOverride = xs, s => float.Parse(s, CultureInfo.InvariantCulture), f => f.ToString(CultureInfo.InvariantCulture));
+            AddOptionalTimeSeriesOverride(condensationStrEntry, t => t.CondensationLoopOffsetTimeSeries, xs => CondensationLoopOffsetTimeSeriesOverride = xs, s => float.Parse(s, CultureInfo.InvariantCulture), f => f.ToString(CultureInfo.InvariantCulture));
             AddOptionalValueOverride(beatOffsetEntry, t => t.BeatsOffset, x => BeatsOffsetOverride = x);
             AddOptionalValueOverride(colorTransitionInEntry, t => t.ColorTransitionIn, x => ColorTransitionInOverride = x);
             AddOptionalValueOverride(colorTransitionOutEntry, t => t.ColorTransitionOut, x => ColorTransitionOutOverride = x);
@@ -314,12 +315,12 @@ namespace MuzikaGromche
             }
             void AddOptionalArrayOverride<T>(ConfigEntry<string> entry, Func<IAudioTrack, T[]> getter, Action<T[]?> setter, Func<string, T> parser, bool sort = false) where T : struct
             {
-                AddOverride(entry, (IAudioTrack track) => string.Join(", ", getter(track)), () =>
+                AddOverride(entry, (IAudioTrack track) => string.Join(", ", getter(track).Select(x => Convert.ToString(x, CultureInfo.InvariantCulture))), () =>
                 {
                     var overridable = ParseArray(entry.Value, parser, sort);
                     if (overridable != null)
                     {
-                        entry.Value = string.Join(", ", overridable);
+                        entry.Value = string.Join(", ", overridable.Select(x => Convert.ToString(x, CultureInfo.InvariantCulture)));
                     }
                     setter(overrideTimingsEntry.Value ? overridable : null);
                 });
@@ -482,7 +483,7 @@ namespace MuzikaGromche
                         throw new FormatException($"Pair must be separated by exactly one semicolon: '{line}'");
                     }
 
-                    var beat = float.Parse(pair[0].Trim());
+                    var beat = float.Parse(pair[0].Trim(), CultureInfo.InvariantCulture);
                     var value = parser(pair[1].Trim());
                     beats.Add(beat);
                     values.Add(value);
@@ -508,7 +509,7 @@ namespace MuzikaGromche
             {
                 var beat = ts.Beats[i];
                 var value = formatter(ts.Values[i]);
-                builder.Append($"{beat}: {value}");
+                builder.Append(FormattableString.Invariant($"{beat}: {value}"));
                 if (i != ts.Length - 1)
                 {
                     builder.Append($", ");

@@ -271,7 +271,7 @@ namespace MuzikaGromche
             {
                 return;
             }
-            if (IsPlaying || IsPaused)
+            if (IsPlaying || IsPaused || LoopAudioSource.isPlaying)
             {
                 return;
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -115,6 +116,8 @@ public class JobTests : GameTest
 
         Assert.True(TestGame.StepUntil(() => jester.currentBehaviourStateIndex == 2));
         Assert.True(TestGame.StepUntil(() => music.LoopAudioSource.isPlaying, 0.1f));
+        music.Play(jester); // the loop plays on: the track does not start over
+        Assert.False(music.IntroAudioSource.isPlaying);
         Assert.True(TestGame.StepUntil(() => jester.currentBehaviourStateIndex == 0));
         TestGame.Step();
         Assert.False(music.LoopAudioSource.isPlaying);
@@ -229,6 +232,21 @@ public class JobTests : GameTest
         TestGame.Item<FloatSliderConfigItem>("Timings", "Fade Out Beat").Value = -10;
         TestGame.Item<BoolCheckBoxConfigItem>("Timings", "Override Timings").Value = true;
         Assert.Equal(-10, music.CurrentTrack.FadeOutBeat);
+
+        // A comma as the decimal separator leaves the timings' text as it is written.
+        var culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            TestGame.Item<GenericButtonConfigItem>("Timings", "Load Timings from the Current Track").Press();
+            Assert.Equal(Plugin.FindTrackNamed("Arcane")!.FlickerLightsTimeSeries, music.CurrentTrack.FlickerLightsTimeSeries);
+            TestGame.Item<TextInputFieldConfigItem>("Timings", "Drunkness").Value = "0: 0.5, 4: 1";
+            Assert.Equal([0.5f, 1], music.CurrentTrack.DrunknessLoopOffsetTimeSeries.Values);
+        }
+        finally
+        {
+            CultureInfo.CurrentCulture = culture;
+        }
 
         var toggle = TestGame.Item<GenericButtonConfigItem>("Tracks.RU", "Toggle all Russian tracks");
         var russian = Plugin.Tracks.Where(t => t.Language == Language.RUSSIAN && t.Weight != null).ToList();

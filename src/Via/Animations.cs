@@ -32,10 +32,11 @@ internal class Animations
             cts.Cancel();
         }
         cts = new CancellationTokenSource();
+        var token = cts.Token;
         _ = Task.Run(async () =>
         {
-            await FlickerAsync(lightshow, cts.Token);
-        }, cts.Token);
+            await FlickerAsync(lightshow, token);
+        }, token);
     }
 
     private static async ValueTask FlickerAsync(ILightshow lightshow, CancellationToken cancellationToken)

@@ -64,6 +64,11 @@ internal class DevicePool<T> : IDisposable
     /// </summary>
     private bool updating = false;
 
+    /// <summary>
+    /// The handler of the local device list's changes, taken off the list at Dispose.
+    /// </summary>
+    private readonly EventHandler<DeviceListChangedEventArgs> changed;
+
     public DevicePool(IDevicePoolFactory<T> sidecarFactory)
     {
         // An initial and maximum count of 1 makes the semaphore a plain mutual-exclusion lock
@@ -71,7 +76,7 @@ internal class DevicePool<T> : IDisposable
         semaphore = new(1, 1);
         this.sidecarFactory = sidecarFactory;
 
-        DeviceList.Local.Changed += (_sender, _args) =>
+        changed = (_sender, _args) =>
         {
             Console.WriteLine("Pool Changed");
             // Disclaimer: this event is raised on UI thread.
@@ -92,6 +97,7 @@ internal class DevicePool<T> : IDisposable
                 }
             });
         };
+        DeviceList.Local.Changed += changed;
         // The first scan runs synchronously, so devices already connected are paired before the
         // constructor returns.
         UpdateConnections();
@@ -115,6 +121,7 @@ internal class DevicePool<T> : IDisposable
     public void Dispose()
     {
         Console.WriteLine("Pool Dispose");
+        DeviceList.Local.Changed -= changed;
         Clear();
     }
 

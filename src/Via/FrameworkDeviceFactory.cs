@@ -92,6 +92,7 @@ internal class FrameworkDeviceFactory : IDevicePoolFactory<ViaDeviceDelegate>
         // sent.
         if (version != ExpectedVersion)
         {
+            stream.Dispose();
             return null;
         }
 
@@ -99,14 +100,17 @@ internal class FrameworkDeviceFactory : IDevicePoolFactory<ViaDeviceDelegate>
         // however some queries may not be supported at runtime.
         if (via.GetRgbMatrixBrightness() is not { } brightness)
         {
+            stream.Dispose();
             return null;
         }
         if (via.GetRgbMatrixEffect() is not { } effect)
         {
+            stream.Dispose();
             return null;
         }
         if (via.GetRgbMatrixColor() is not { } color)
         {
+            stream.Dispose();
             return null;
         }
 
