@@ -109,7 +109,7 @@ namespace MuzikaGromche
           else if (vanillaCompatMode)
           {
             float time = jester.CurrentTrack.WindUpTimer;
-            if (__instance.popUpTimer <= time && jester.BeatTimeState == null)
+            if (__instance.popUpTimer <= time)
             {
               jester.Play(__instance);
             }
