@@ -288,10 +288,10 @@ namespace MuzikaGromche
 
             AddOptionalValueOverride(fadeOutBeatEntry, t => t.FadeOutBeat, x => FadeOutBeatOverride = x);
             AddOptionalValueOverride(fadeOutDurationEntry, t => t.FadeOutDuration, x => FadeOutDurationOverride = x);
-            AddOptionalArrayOverride(flickerStrEntry, t => t.FlickerLightsTimeSeries, xs => FlickerLightsTimeSeriesOverride = xs, s => float.Parse(s, CultureInfo.InvariantCulture), true);
-            AddOptionalArrayOverride(lyricsStrEntry, t => t.LyricsTimeSeries, xs => LyricsTimeSeriesOverride = xs, s => float.Parse(s, CultureInfo.InvariantCulture), true);
-            AddOptionalTimeSeriesOverride(drunkStrEntry, t => t.DrunknessLoopOffsetTimeSeries, xs => DrunknessLoopOffsetTimeSeriesOverride = xs, s => float.Parse(s, CultureInfo.InvariantCulture), f => f.ToString(CultureInfo.InvariantCulture));
-            AddOptionalTimeSeriesOverride(condensationStrEntry, t => t.CondensationLoopOffsetTimeSeries, xs => CondensationLoopOffsetTimeSeriesOverride = xs, s => float.Parse(s, CultureInfo.InvariantCulture), f => f.ToString(CultureInfo.InvariantCulture));
+            AddOptionalArrayOverride(flickerStrEntry, t => t.FlickerLightsTimeSeries, xs => FlickerLightsTimeSeriesOverride = xs, ParseFloat, true);
+            AddOptionalArrayOverride(lyricsStrEntry, t => t.LyricsTimeSeries, xs => LyricsTimeSeriesOverride = xs, ParseFloat, true);
+            AddOptionalTimeSeriesOverride(drunkStrEntry, t => t.DrunknessLoopOffsetTimeSeries, xs => DrunknessLoopOffsetTimeSeriesOverride = xs, ParseFloat, FormatFloat);
+            AddOptionalTimeSeriesOverride(condensationStrEntry, t => t.CondensationLoopOffsetTimeSeries, xs => CondensationLoopOffsetTimeSeriesOverride = xs, ParseFloat, FormatFloat);
             AddOptionalValueOverride(beatOffsetEntry, t => t.BeatsOffset, x => BeatsOffsetOverride = x);
             AddOptionalValueOverride(colorTransitionInEntry, t => t.ColorTransitionIn, x => ColorTransitionInOverride = x);
             AddOptionalValueOverride(colorTransitionOutEntry, t => t.ColorTransitionOut, x => ColorTransitionOutOverride = x);
@@ -315,12 +315,13 @@ namespace MuzikaGromche
             }
             void AddOptionalArrayOverride<T>(ConfigEntry<string> entry, Func<IAudioTrack, T[]> getter, Action<T[]?> setter, Func<string, T> parser, bool sort = false) where T : struct
             {
-                AddOverride(entry, (IAudioTrack track) => string.Join(", ", getter(track).Select(x => Convert.ToString(x, CultureInfo.InvariantCulture))), () =>
+                string FormatArray(T[] xs) => string.Join(", ", xs.Select(x => Convert.ToString(x, CultureInfo.InvariantCulture)));
+                AddOverride(entry, (IAudioTrack track) => FormatArray(getter(track)), () =>
                 {
                     var overridable = ParseArray(entry.Value, parser, sort);
                     if (overridable != null)
                     {
-                        entry.Value = string.Join(", ", overridable.Select(x => Convert.ToString(x, CultureInfo.InvariantCulture)));
+                        entry.Value = FormatArray(overridable);
                     }
                     setter(overrideTimingsEntry.Value ? overridable : null);
                 });
@@ -341,6 +342,10 @@ namespace MuzikaGromche
                     setter(overrideTimingsEntry.Value ? overridable : null);
                 });
             }
+
+            // the timings' text reads the same in every locale
+            static float ParseFloat(string str) => float.Parse(str, CultureInfo.InvariantCulture);
+            static string FormatFloat(float value) => value.ToString(CultureInfo.InvariantCulture);
 
             void LoadTimingsFromCurrentTrack()
             {
