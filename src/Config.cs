@@ -234,7 +234,7 @@ namespace MuzikaGromche
 
         private void SetupEntriesForTimingsOverride(ConfigFile configFile)
         {
-            var parenthesisRange = new AcceptableValueRange<float>(.0f, 1.0f);
+            var fractionRange = new AcceptableValueRange<float>(.0f, 1.0f);
             // some lists to enable Load callback work
             List<(Action<IAudioTrack>, Action)> entries = [];
 
@@ -271,8 +271,8 @@ namespace MuzikaGromche
             drunkStrEntry = configFile.Bind("Timings", "Drunkness", "", "Time series of loop offset beats which are keyframes for the drunkness effect. Format: 'time1: value1, time2: value2");
             condensationStrEntry = configFile.Bind("Timings", "Helmet Condensation Drops", "", "Time series of loop offset beats which are keyframes for the Helmet Condensation Drops effect. Format: 'time1: value1, time2: value2");
             beatOffsetEntry = configFile.Bind("Timings", "Beats Offset", 0.0f, new ConfigDescription("How much to offset the whole beat. More is later", new AcceptableValueRange<float>(-0.5f, 0.5f)));
-            colorTransitionInEntry = configFile.Bind("Timings", "Color Transition In", 0.25f, new ConfigDescription("Fraction of a beat *before* the whole beat when the color transition should start.", parenthesisRange));
-            colorTransitionOutEntry = configFile.Bind("Timings", "Color Transition Out", 0.25f, new ConfigDescription("Fraction of a beat *after* the whole beat when the color transition should end.", parenthesisRange));
+            colorTransitionInEntry = configFile.Bind("Timings", "Color Transition In", 0.25f, new ConfigDescription("Fraction of a beat *before* the whole beat when the color transition should start.", fractionRange));
+            colorTransitionOutEntry = configFile.Bind("Timings", "Color Transition Out", 0.25f, new ConfigDescription("Fraction of a beat *after* the whole beat when the color transition should end.", fractionRange));
             colorTransitionEasingEntry = configFile.Bind("Timings", "Color Transition Easing", Easing.Linear.Name, new ConfigDescription("Interpolation/easing method to use for color transitions", new AcceptableValueList<string>(Easing.AllNames)));
 
             LethalConfigManager.AddConfigItem(new FloatSliderConfigItem(fadeOutBeatEntry, false));
@@ -357,9 +357,9 @@ namespace MuzikaGromche
 
             void TimingsChanged()
             {
-                foreach (var (_, meberValueApplier) in entries)
+                foreach (var (_, memberValueApplier) in entries)
                 {
-                    meberValueApplier();
+                    memberValueApplier();
                 }
             }
         }

@@ -21,28 +21,28 @@ namespace MuzikaGromche
 
         private static void RefreshLightsListPatched(RoundManager self)
         {
-            var list = new List<Light>();
+            var lights = new List<Light>();
 
             self.allPoweredLights.Clear();
             self.allPoweredLightsAnimators.Clear();
 
-            GameObject[]? array = GameObject.FindGameObjectsWithTag("PoweredLight");
-            if (array is null) {
+            GameObject[]? poweredLightObjects = GameObject.FindGameObjectsWithTag("PoweredLight");
+            if (poweredLightObjects is null) {
                 return;
             }
-            foreach (GameObject gameObject in array)
+            foreach (GameObject gameObject in poweredLightObjects)
             {
-                Animator componentInChildren = gameObject.GetComponentInChildren<Animator>();
-                if (componentInChildren != null)
+                Animator animator = gameObject.GetComponentInChildren<Animator>();
+                if (animator != null)
                 {
-                    self.allPoweredLightsAnimators.Add(componentInChildren);
-                    gameObject.GetComponentsInChildren<Light>(includeInactive: true, list);
-                    self.allPoweredLights.AddRange(list);
+                    self.allPoweredLightsAnimators.Add(animator);
+                    gameObject.GetComponentsInChildren<Light>(includeInactive: true, lights);
+                    self.allPoweredLights.AddRange(lights);
                 }
             }
-            foreach (Animator item in self.allPoweredLightsAnimators)
+            foreach (Animator animator in self.allPoweredLightsAnimators)
             {
-                item.SetFloat("flickerSpeed", Random.Range(0.6f, 1.4f));
+                animator.SetFloat("flickerSpeed", Random.Range(0.6f, 1.4f));
             }
         }
     }

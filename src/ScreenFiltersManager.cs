@@ -19,7 +19,7 @@ internal static class ScreenFiltersManager
     /// Intensities at or below this are treated as invisible, so they are zeroed instead of being
     /// pushed to the HUD.
     /// </summary>
-    private const float VibilityThreshold = 0.01f;
+    private const float VisibilityThreshold = 0.01f;
 
     /// <summary>
     /// Set by the setter and cleared by Update. While it is set, Update skips the decay, so a value
@@ -109,7 +109,7 @@ internal static class ScreenFiltersManager
 
         drunknessChangedThisFrame = false;
 
-        if (drunkness > VibilityThreshold)
+        if (drunkness > VisibilityThreshold)
         {
             // The level is mapped through the game's drunkness curve, and the gas overlay alpha is
             // 1.5 times that weight, so a weight of 0.4 gives an alpha of 0.6.
@@ -134,7 +134,7 @@ internal static class ScreenFiltersManager
 
         helmetCondensationDropsChangedThisFrame = false;
 
-        if (helmetCondensationDrops > VibilityThreshold)
+        if (helmetCondensationDrops > VisibilityThreshold)
         {
             var condensationColor = hudManager.helmetCondensationMaterial.color;
             // The alpha never drops below the game's own value and is capped at 0.27. Drops of 1

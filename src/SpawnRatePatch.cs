@@ -38,7 +38,7 @@ namespace MuzikaGromche
 
         [HarmonyPatch(nameof(RoundManager.GetRandomWeightedIndex))]
         [HarmonyPrefix]
-        static void GetRandomWeightedIndexPostfix(RoundManager __instance, int[] weights, System.Random randomSeed)
+        static void GetRandomWeightedIndexPrefix(RoundManager __instance, int[] weights, System.Random randomSeed)
         {
             if (EnemyIndex is int enemyIndex)
             {

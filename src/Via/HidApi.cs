@@ -322,7 +322,7 @@ internal class ViaKeyboardApi
         return await HidCommandAsync(CustomSetValue, [3, 2, effect], cancellationToken) != null;
     }
 
-    public (byte _0, byte _1)? GetRgbMatrixColor()
+    public (byte hue, byte saturation)? GetRgbMatrixColor()
     {
         var output = HidCommand(CustomGetValue, [3, 4]);
         if (output == null)
@@ -336,7 +336,7 @@ internal class ViaKeyboardApi
         return (hue, saturation);
     }
 
-    public async ValueTask<(byte _0, byte _1)?> GetRgbMatrixColorAsync(CancellationToken cancellationToken)
+    public async ValueTask<(byte hue, byte saturation)?> GetRgbMatrixColorAsync(CancellationToken cancellationToken)
     {
         var output = await HidCommandAsync(CustomGetValue, [3, 4], cancellationToken);
         if (output == null)
