@@ -100,7 +100,7 @@ namespace MuzikaGromche
             }
           }
           break;
-        case 1: // chase
+        case 1: // cranking
           __instance.farAudio.Stop();
           if (__state.previousState != 1 && !vanillaCompatMode)
           {
@@ -123,7 +123,7 @@ namespace MuzikaGromche
             jester.UnPause();
           }
           break;
-        case 2: // cranking
+        case 2: // chase
                 // stop clipping
           if (__state.previousState != 2)
           {
@@ -132,7 +132,7 @@ namespace MuzikaGromche
           break;
       }
 
-      // Load new track from Jester if it's returning from cranking.
+      // Load new track from Jester if it's returning from the chase.
       if (__state.previousState == 2 && __instance.previousState != 2)
       {
         jester.Stop();
