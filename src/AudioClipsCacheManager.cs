@@ -73,8 +73,7 @@ internal static class AudioClipsCacheManager
                 .ToArray();
             foreach (var key in keys)
             {
-                var tuple = Requests.TryGetValue(key, out var t) ? t : default;
-                tuple.request?.Dispose();
+                Requests[key].request?.Dispose();
                 Requests.Remove(key);
             }
         }

@@ -517,7 +517,7 @@ namespace MuzikaGromche
                 builder.Append(FormattableString.Invariant($"{beat}: {value}"));
                 if (i != ts.Length - 1)
                 {
-                    builder.Append($", ");
+                    builder.Append(", ");
                 }
             }
             Plugin.Log.LogDebug($"format time series {ts} {builder}");

@@ -75,7 +75,7 @@ namespace MuzikaGromche
                 AllPoweredLights.Add(new LightData
                 {
                     Light = light,
-                    InitialColor = light.color!,
+                    InitialColor = light.color,
                 });
             }
         }

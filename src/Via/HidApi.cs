@@ -125,7 +125,7 @@ internal class ViaKeyboardApi
         // The reply's first byte is skipped, and the rest must start with exactly the bytes that
         // were sent; a reply [x, cmd, 3, 1, v, 0, ...] to cmd with [3, 1] passes and is returned
         // as [cmd, 3, 1, v, ...].
-        if (!output.AsSpan(1).StartsWith((ReadOnlySpan<byte>) hid_send_buffer))
+        if (!output.AsSpan(1).StartsWith(hid_send_buffer))
         {
             // Values must match except for the first buffer byte and tailing zeroes from a 32-byte buffer.
             return null;
@@ -157,7 +157,7 @@ internal class ViaKeyboardApi
                 return null;
             }
 
-            if (!output.AsSpan(1).StartsWith((ReadOnlySpan<byte>) hid_send_buffer))
+            if (!output.AsSpan(1).StartsWith(hid_send_buffer))
             {
                 // Values must match except for the first buffer byte and tailing zeroes from a 32-byte buffer.
                 return null;
@@ -179,7 +179,7 @@ internal class ViaKeyboardApi
         var count = stream.Read(result);
         // Anything other than a full 33-byte report, one leading byte plus the 32-byte chunk,
         // counts as a failed read.
-        if (count != (long) (RAW_EPSIZE + 1))
+        if (count != RAW_EPSIZE + 1)
         {
             return null;
         }
@@ -190,7 +190,7 @@ internal class ViaKeyboardApi
     {
         var buffer = new byte[RAW_EPSIZE + 1];
         var count = await stream.ReadAsync(buffer, cancellationToken);
-        if (count != (long) (RAW_EPSIZE + 1))
+        if (count != RAW_EPSIZE + 1)
         {
             return null;
         }

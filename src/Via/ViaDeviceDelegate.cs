@@ -104,7 +104,7 @@ internal class ViaDeviceDelegate : IDevicePoolDelegate, ILightshow
         brightnessOverride = brightness;
         // An override switches the device to the static effect, so a single color is shown; clearing it
         // leaves the static effect only while a color is set.
-        effectOverride = brightness is null && color is null ? null : (byte?) ViaEffectMode.Static;
+        effectOverride = brightness is null && color is null ? null : (byte?) EFFECT;
         Notify();
     }
 
@@ -113,7 +113,7 @@ internal class ViaDeviceDelegate : IDevicePoolDelegate, ILightshow
         // The color's Value also serves as brightness whenever no explicit brightness override is
         // set.
         color = new(hue, saturation, value);
-        effectOverride = (byte?) ViaEffectMode.Static;
+        effectOverride = (byte?) EFFECT;
         Notify();
     }
 
