@@ -56,11 +56,11 @@ internal static class AudioClipsCacheManager
                 }
             }
         }
-        if (requests.Any(request => request.result != UnityWebRequest.Result.Success))
+        var urls = requests
+            .Where(request => request.result != UnityWebRequest.Result.Success)
+            .Select(request => request.GetUrl()).ToArray();
+        if (urls.Length > 0)
         {
-            var urls = requests
-                .Where(request => request.result != UnityWebRequest.Result.Success)
-                .Select(request => request.GetUrl()).ToArray();
             Plugin.Log.LogError("Could not load audio file " + String.Join(", ", urls));
         }
 
